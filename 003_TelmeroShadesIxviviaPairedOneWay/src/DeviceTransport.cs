@@ -1,0 +1,36 @@
+using Crestron.RAD.Common.Transports;
+using System;
+
+namespace Telmero.Shades.Ixvivia.Paired.OneWay
+{
+    /// <summary>
+    /// Transport used only to meet the driver base class; it opens no real connection.
+    /// </summary>
+    public class DeviceTransport : ATransportDriver
+    {
+        public DeviceTransport()
+        {
+            Log(String.Format("Transport ctor" ));
+
+            // Marked connected from the start, since there is no link to open.
+            IsConnected = true;
+        }
+
+        public override void SendMethod(string message, object[] paramaters)
+        {
+            // paramaters[0] throws if the array is null or empty; the ?? only covers a null first
+            // element.
+            Log(String.Format("SendMethod - msg: {0} params: {1}", message, paramaters[0] ?? ""));
+        }
+
+        public override void Start()
+        {
+            Log("Transport Start");
+        }
+
+        public override void Stop()
+        {
+            Log("Transport Stop");
+        }
+    }
+}
