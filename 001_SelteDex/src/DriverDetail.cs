@@ -1,3 +1,4 @@
+using Common = SelteDex;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;

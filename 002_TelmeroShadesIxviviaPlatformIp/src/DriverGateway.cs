@@ -15,6 +15,37 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 	/// </summary>
 	public class DriverGateway : AGateway, ICloudConnected, ISerial
 	{
+		public void Initialize()
+		{
+			try
+			{
+				// The transport and protocol get the gateway's logging settings, as the paired
+				// devices hand theirs on.
+				var transport = new DriverTransport
+				{
+					EnableLogging = InternalEnableLogging,
+					CustomLogger = InternalCustomLogger,
+					EnableRxDebug = InternalEnableRxDebug,
+					EnableTxDebug = InternalEnableTxDebug
+				};
+				transport.Initialize();
+				ConnectionTransport = transport;
+
+				var protocol = new DriverProtocol(transport, Id)
+				{
+					EnableLogging = InternalEnableLogging,
+					CustomLogger = InternalCustomLogger
+				};
+				protocol.Initialize(DriverData);
+				Protocol = protocol;
+			}
+			catch (Exception e)
+			{
+				LogError("EX: {0}", e.Message);
+				LogError("ST: {0}", e.StackTrace);
+			}
+		}
+
 		public override void Connect()
 		{
 			try

@@ -489,7 +489,7 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 					UpdateSamplePairedDevice(args.Device);
 					break;
 
-				case DeviceStatus.Deleted:
+				case DeviceStatus.Removed:
 					RemovePairedDevice(args.Device);
 					break;
 			}

@@ -35,9 +35,10 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 
 			try
 			{
-				// Both sending and receiving use this multicast group. Commands go to port 32100
-				// and replies are received on local port 32101.
-				RemoteAddress = IPAddress.Parse("238.0.0.18");
+				// Both sending and receiving use this multicast group, or the hub address that
+				// IXVIVIA_HUB_ADDRESS sets. Commands go to port 32100 and replies are received on
+				// local port 32101.
+				RemoteAddress = IPAddress.Parse(Environment.GetEnvironmentVariable("IXVIVIA_HUB_ADDRESS") ?? "238.0.0.18");
 				RemotePort = 32100;
 
 				LocalAddress = IPAddress.Any;
@@ -88,8 +89,9 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 				_udpclient.Client.Bind(_localEndPoint);
 
 				// The socket must be bound before it joins the group, or the multicast traffic is
-				// not received.
-				_udpclient.JoinMulticastGroup(RemoteAddress);
+				// not received. A unicast hub address has no group to join.
+				if ((RemoteAddress.GetAddressBytes()[0] & 0xF0) == 0xE0)
+					_udpclient.JoinMulticastGroup(RemoteAddress);
 
 				_udpclient.BeginReceive(ReceivedCallback, null);
 

@@ -38,7 +38,7 @@ namespace Ixvivia
 			
 			targetArr = new int[]{arg};
 			
-			service = "operation";
+			service = op;
 			method = "WriteOperation";
 		}
 		

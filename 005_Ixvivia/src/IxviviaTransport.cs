@@ -44,7 +44,7 @@ namespace Ixvivia
 			
 			try 
 			{
-				RemoteAddress = IPAddress.Parse("238.0.0.18");
+				RemoteAddress = IPAddress.Parse(Environment.GetEnvironmentVariable("IXVIVIA_HUB_ADDRESS") ?? "238.0.0.18");
 				RemotePort = 32100;
 
 				LocalAddress = IPAddress.Any;

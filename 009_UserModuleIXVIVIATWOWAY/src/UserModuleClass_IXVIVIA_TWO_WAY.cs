@@ -311,6 +311,8 @@ namespace UserModule_IXVIVIA_TWO_WAY
             RSSI_FB  .Value = (ushort) ( EVENTARGS.Response.Rssi ) ; 
             __context__.SourceCodeLine = 170;
             CURRENTPOSITION_FB  .Value = (ushort) ( EVENTARGS.Response.CurrentPosition ) ; 
+            __context__.SourceCodeLine = 171;
+            SETOPENCLOSE (  __context__ , (ushort)( EVENTARGS.Response.CurrentPosition )) ; 
             __context__.SourceCodeLine = 173;
             BATTERYLEVEL_FB  .Value = (ushort) ( EVENTARGS.Response.BatteryLevel ) ; 
             __context__.SourceCodeLine = 174;
