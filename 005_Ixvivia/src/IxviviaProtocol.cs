@@ -219,7 +219,7 @@ namespace Ixvivia
 			try 
 			{
 				DriverCommand msg = CreateMessage(id, cmd, arg);
-				if (msg == null) { LogError("error creating message id: {0} cmd: {1} arg: {2}", id, cmd, arg); }
+				if (msg == null) { LogError("error creating message id: {0} cmd: {1} arg: {2}", id, cmd, arg); return; }
 				
 				SendDriverCommand(msg);
 			} 
