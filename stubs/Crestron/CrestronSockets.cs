@@ -36,8 +36,7 @@ namespace Crestron.SimplSharp.CrestronSockets
 	{
 		SOCKET_OK = 0,
 		SOCKET_OPERATION_PENDING = 1,
-		SOCKET_NOT_CONNECTED = 2,
-		SOCKET_CONNECTION_IN_PROGRESS = 3
+		SOCKET_NOT_CONNECTED = 2
 	}
 
 	public delegate void UDPServerSendCallback(UDPServer server, int numberOfBytesSent);

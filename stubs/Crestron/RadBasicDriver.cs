@@ -1,7 +1,6 @@
 // Stand-in for the Crestron RAD driver framework's basic driver (Crestron.RAD.Common.BasicDriver),
 // not the real library: protocol base, driver base, commands and results, done plainly.
 using System;
-using Crestron.SimplSharp;
 using Crestron.RAD.Common.Enums;
 using Crestron.RAD.Common.Events;
 using Crestron.RAD.Common.Transports;
@@ -109,15 +108,7 @@ namespace Crestron.RAD.Common.BasicDriver
 
 		public virtual void Dispose() { }
 
-		protected void Log(string message)
-		{
-			if (!EnableLogging)
-				return;
-			if (CustomLogger != null)
-				CustomLogger(message);
-			else
-				CrestronConsole.PrintLine(message);
-		}
+		protected void Log(string message) { RadLog.Write(EnableLogging, CustomLogger, message); }
 	}
 
 	/// <summary>
@@ -168,14 +159,6 @@ namespace Crestron.RAD.Common.BasicDriver
 
 		public void SetUserAttribute(string attributeId, ushort attributeValue) { Protocol.SetUserAttribute(attributeId, attributeValue); }
 
-		protected void Log(string message)
-		{
-			if (!EnableLogging)
-				return;
-			if (InternalCustomLogger != null)
-				InternalCustomLogger(message);
-			else
-				CrestronConsole.PrintLine(message);
-		}
+		protected void Log(string message) { RadLog.Write(EnableLogging, InternalCustomLogger, message); }
 	}
 }

@@ -112,6 +112,23 @@ namespace Crestron.RAD.Common.Attributes.Programming
 	}
 }
 
+namespace Crestron.RAD.Common
+{
+	/// <summary>The drivers' Log: nothing unless logging is on, then the custom logger or the console.</summary>
+	internal static class RadLog
+	{
+		internal static void Write(bool enabled, Action<string> customLogger, string message)
+		{
+			if (!enabled)
+				return;
+			if (customLogger != null)
+				customLogger(message);
+			else
+				CrestronConsole.PrintLine(message);
+		}
+	}
+}
+
 namespace Crestron.RAD.Common.Transports
 {
 	public interface ISerialTransport
@@ -173,14 +190,6 @@ namespace Crestron.RAD.Common.Transports
 			ConnectionStateChanged?.Invoke(connection);
 		}
 
-		protected void Log(string message)
-		{
-			if (!EnableLogging)
-				return;
-			if (CustomLogger != null)
-				CustomLogger(message);
-			else
-				CrestronConsole.PrintLine(message);
-		}
+		protected void Log(string message) { RadLog.Write(EnableLogging, CustomLogger, message); }
 	}
 }
