@@ -164,6 +164,38 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
+		public void AReportRepeatingTheClosedPositionRaisesNoOpened()
+		{
+			_gateway.Initialize();
+			_gateway.SetUserAttribute("SecretKey", FakeHub.Key);
+			_gateway.Connect();
+			Assert.NotNull(_hub.Next("GetDeviceList"));
+			_hub.SendList(TiltMac, TdbuMac);
+			Assert.NotNull(NextWrite(TiltMac));
+			_hub.SendStatus("WriteDeviceAck", TiltMac, Status(1, 2, position: 0));
+			Assert.NotNull(NextWrite(TdbuMac));
+			_hub.SendStatus("WriteDeviceAck", TdbuMac, Status(1, 9, positionT: 0, positionB: 50));
+			FakeHub.WaitFor(() => Protocol.PairedDevices.Count == 2);
+			var tilt = (Telmero.Shades.Ixvivia.Paired.TwoWayAngle.TwoWayAngleDevice)Protocol.PairedDevices[TiltMac];
+			var tdbu = (TopDownBottomUpDevice)Protocol.PairedDevices[TdbuMac];
+			int opened = 0, bottomOpened = 0;
+			tilt.Opened += () => opened++;
+			tdbu.BottomOpened += () => bottomOpened++;
+
+			tilt.HostDoCommand("close");
+			tdbu.HostDoCommand("closeB");
+			_hub.SendStatus("Report", TiltMac, Status(1, 2, position: 100, battery: 80));
+			_hub.SendStatus("Report", TdbuMac, Status(1, 9, positionT: 0, positionB: 100, battery: 80));
+			FakeHub.WaitFor(() => (int)tilt.CommittedProperties["batteryLevel"] == 80 && (int)tdbu.CommittedProperties["batteryLevelB"] == 80);
+			Assert.Equal(0, opened);
+			Assert.Equal(0, bottomOpened);
+
+			_hub.SendStatus("Report", TiltMac, Status(1, 2, position: 30));
+			_hub.SendStatus("Report", TdbuMac, Status(1, 9, positionT: 0, positionB: 60));
+			FakeHub.WaitFor(() => opened == 1 && bottomOpened == 1);
+		}
+
+		[Fact]
 		public void P7_PollTimeoutSetsHowOftenEveryShadeIsQueried()
 		{
 			Connect(TwoWayMac, Status(1, 1), pollTimeout: 1);

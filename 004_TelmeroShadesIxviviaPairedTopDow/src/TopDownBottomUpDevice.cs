@@ -294,17 +294,14 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
             // here is still the stored one.
             switch (propertyKey)
             {
-                // Top rail events: the state before the update decides which event fires. If the
-                // stored value is 0, TopOpened fires (and Opened too when the bottom rail is at
-                // 100). Otherwise TopClosed fires only when the new value is 0.
+                // Top rail events: leaving 0 raises TopOpened (and Opened too when the bottom rail
+                // is at 100). Otherwise TopClosed fires only when the new value is 0.
                 case "currentPositionT":
                     {
                         var aPosPrevB = ((PropertyValue<int>)_properties["currentPositionB"]).Value.ToString();
                         var sPosCurrT = sValOld;
 
-                        // This checks the stored old value, not the new one, so TopOpened fires on
-                        // every update that starts from 0, including 0 to 0.
-                        if (sPosCurrT == "0")
+                        if (sPosCurrT == "0" && sValNew != "0")
                         {
                             TopOpened?.Invoke();
 
@@ -336,7 +333,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
                         var aPosPrevT = ((PropertyValue<int>)_properties["currentPositionT"]).Value.ToString();
                         var sPosCurrB = sValOld;
 
-                        if (sPosCurrB == "100")
+                        if (sPosCurrB == "100" && sValNew != "100")
                         {
                             BottomOpened?.Invoke();
 

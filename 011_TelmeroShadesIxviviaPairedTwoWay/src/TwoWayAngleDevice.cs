@@ -162,9 +162,8 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
             {
                 case "currentPosition":
                     // Position 100 is closed and 0 is open here, so leaving 100 raises Opened and
-                    // arriving at 100 raises Closed. Because the stored value is compared before
-                    // it is overwritten, a repeated 100 still raises Opened.
-                    if (currentValueStr == "100")
+                    // arriving at 100 raises Closed; a repeated 100 raises no Opened.
+                    if (currentValueStr == "100" && newValue != "100")
                     {
                         Opened?.Invoke();
                     }
