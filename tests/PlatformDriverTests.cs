@@ -121,12 +121,13 @@ namespace Ixvivia.Tests
 			Assert.Equal(0, (int)NextWrite(TwoWayMac)["data"]["operation"]);
 			device.HostSetPropertyValue("currentPosition", "50");
 			Assert.Equal(50, (int)NextWrite(TwoWayMac)["data"]["targetPosition"]);
+			Assert.Equal(1, opened);
 
 			device.SetUserAttribute("battery", (ushort)20);
 			_hub.SendStatus("Report", TwoWayMac, Status(1, 1, position: 100, battery: 15));
 			FakeHub.WaitFor(() => closed == 1 && low == 1);
 			_hub.SendStatus("Report", TwoWayMac, Status(1, 1, position: 30, battery: 15));
-			FakeHub.WaitFor(() => opened == 1);
+			FakeHub.WaitFor(() => opened == 2);
 		}
 
 		[Fact]
