@@ -40,16 +40,24 @@ namespace Ixvivia.Tests
 		/// <summary>Connects the driver and lets the hub list the shades and report each one's kind.</summary>
 		AExtensionDevice Connect(string mac, object status, ushort pollTimeout = 60)
 		{
+			Connect(pollTimeout, (mac, status));
+			return (AExtensionDevice)Protocol.PairedDevices[mac];
+		}
+
+		void Connect(ushort pollTimeout, params (string mac, object status)[] shades)
+		{
 			_gateway.Initialize();
 			_gateway.SetUserAttribute("PollTimeout", pollTimeout);
 			_gateway.SetUserAttribute("SecretKey", FakeHub.Key);
 			_gateway.Connect();
 			Assert.NotNull(_hub.Next("GetDeviceList"));
-			_hub.SendList(mac);
-			Assert.NotNull(NextWrite(mac));
-			_hub.SendStatus("WriteDeviceAck", mac, status);
-			FakeHub.WaitFor(() => Protocol.PairedDevices.ContainsKey(mac));
-			return (AExtensionDevice)Protocol.PairedDevices[mac];
+			_hub.SendList(shades.Select(s => s.mac).ToArray());
+			foreach (var (mac, status) in shades)
+			{
+				Assert.NotNull(NextWrite(mac));
+				_hub.SendStatus("WriteDeviceAck", mac, status);
+			}
+			FakeHub.WaitFor(() => Protocol.PairedDevices.Count == shades.Length);
 		}
 
 		JObject NextWrite(string mac)
@@ -167,16 +175,7 @@ namespace Ixvivia.Tests
 		[Fact]
 		public void AReportRepeatingTheClosedPositionRaisesNoOpened()
 		{
-			_gateway.Initialize();
-			_gateway.SetUserAttribute("SecretKey", FakeHub.Key);
-			_gateway.Connect();
-			Assert.NotNull(_hub.Next("GetDeviceList"));
-			_hub.SendList(TiltMac, TdbuMac);
-			Assert.NotNull(NextWrite(TiltMac));
-			_hub.SendStatus("WriteDeviceAck", TiltMac, Status(1, 2, position: 0));
-			Assert.NotNull(NextWrite(TdbuMac));
-			_hub.SendStatus("WriteDeviceAck", TdbuMac, Status(1, 9, positionT: 0, positionB: 50));
-			FakeHub.WaitFor(() => Protocol.PairedDevices.Count == 2);
+			Connect(60, (TiltMac, Status(1, 2, position: 0)), (TdbuMac, Status(1, 9, positionT: 0, positionB: 50)));
 			var tilt = (Telmero.Shades.Ixvivia.Paired.TwoWayAngle.TwoWayAngleDevice)Protocol.PairedDevices[TiltMac];
 			var tdbu = (TopDownBottomUpDevice)Protocol.PairedDevices[TdbuMac];
 			int opened = 0, bottomOpened = 0;
