@@ -168,6 +168,7 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 			try
 			{
 				base.ConnectionChangedEvent(connection);
+				_pairedDevicesLock.Enter();
 				foreach (IPairedDevice device in _pairedDevices.Values)
 				{
 					device.SetConnectionStatus(connection);
@@ -177,6 +178,10 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 			{
 				LogError("EX: {0}", e.Message);
 				LogError("ST: {0}", e.StackTrace);
+			}
+			finally
+			{
+				_pairedDevicesLock.Leave();
 			}
 		}
 
@@ -248,6 +253,7 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 				if (_pollTimer != null)
 				{
 					_pollTimer.Stop();
+					_pollTimer.Dispose();
 					_pollTimer = null;
 				}
 
@@ -619,9 +625,11 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
                     if (oldDevice == updatedPairedDevice)
                         return;
 
-                    // The new instance is stored before the old one is disposed, so the map never
-                    // holds a disposed device.
+                    // The new instance is stored and sends its commands before the old one is
+                    // disposed, so the map never holds a disposed device.
                     _pairedDevices[updatedPairedDevice.PairedDeviceInformation.Id] = updatedPairedDevice;
+                    oldDevice.SendCommandEvent -= this.OnSendCommand;
+                    updatedPairedDevice.SendCommandEvent += this.OnSendCommand;
                     if (oldDevice is IDisposable)
                     {
                         (oldDevice as IDisposable).Dispose();

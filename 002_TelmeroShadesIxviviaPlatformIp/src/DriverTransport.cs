@@ -177,7 +177,19 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 				}
 
 				IPEndPoint ep = new IPEndPoint(0, 0);
-				byte[] data = _udpclient.EndReceive(ar, ref ep);
+				byte[] data;
+				try
+				{
+					data = _udpclient.EndReceive(ar, ref ep);
+				}
+				catch (SocketException e) when (e.SocketErrorCode != SocketError.OperationAborted)
+				{
+					// A socket error on one datagram does not end the receive loop; only closing
+					// the socket does.
+					LogError("EX: {0}", e.Message);
+					_udpclient.BeginReceive(ReceivedCallback, null);
+					return;
+				}
 
 				// The next receive is posted before this packet is handled, so a failure while
 				// handling it does not stop the receive loop.
