@@ -170,6 +170,9 @@ namespace Ixvivia.Tests
 			Assert.Equal(40, (int)NextWrite(TdbuMac)["data"]["targetPosition_T"]);
 			device.SetPositionBottom(80);
 			Assert.Equal(80, (int)NextWrite(TdbuMac)["data"]["targetPosition_B"]);
+			device.HostDoCommand("closeB");
+			Assert.Equal(0, (int)NextWrite(TdbuMac)["data"]["operation_B"]);
+			Assert.Equal(100, (int)device.CommittedProperties["currentPositionB"]);
 		}
 
 		[Fact]

@@ -602,6 +602,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
                         SendCommandEvent(this, new CommandEventArgs(_id, "operation_B", "0"));
                         // Close
                         ((PropertyValue<int>)_properties["currentPositionB"]).Value = 100;
+                        Commit();
                         break;
                     case "stopB":
                         SendCommandEvent(this, new CommandEventArgs(_id, "operation_B", "2"));
