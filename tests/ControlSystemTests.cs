@@ -126,7 +126,9 @@ namespace Ixvivia.Tests
 			var shade = Start<UserModuleClass_IXVIVIA_TWO_WAY>(("DEVICEID", "c3000000000000c1"), ("BATTERYLOWLEVEL", 20));
 			Enable(("c3000000000000c1", 1, 1));
 			Set(shade, "POSITION", 50);
-			Assert.Equal(50, (int)NextCommand("c3000000000000c1", "targetPosition")["targetArr"][0]);
+			JObject position = NextCommand("c3000000000000c1", "targetPosition");
+			Assert.Equal(50, (int)position["targetArr"][0]);
+			Assert.Equal("WriteDevice", (string)position["msgType"]);
 
 			_hub.SendStatus("Report", "c3000000000000c1", Status(1, 1, position: 100, battery: 15));
 			FakeHub.WaitFor(() => Out(shade, "DOWN_FB") == "1");

@@ -29,7 +29,7 @@ namespace Ixvivia
 		
 		public DriverCommand(string m, string t, string tk, string op, int arg)
 		{
-			msgType = "ReadDevice";
+			msgType = "WriteDevice";
 			msgID = getTime();
 			
 			mac = m;
@@ -39,7 +39,7 @@ namespace Ixvivia
 			targetArr = new int[]{arg};
 			
 			service = op;
-			method = "WriteOperation";
+			method = "Write" + op.Substring(0,1).ToUpper() + op.Substring(1);
 		}
 		
 		public DriverCommand(string m, string t, string tk, string op, int p, int a)

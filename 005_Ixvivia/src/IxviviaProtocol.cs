@@ -214,7 +214,7 @@ namespace Ixvivia
 		{
 			if (EnableLogging) { CrestronConsole.PrintLine("Protocol" +  "> SendCommand id: {0} cmd: {1} arg: {2}", id, cmd, arg); }
 			
-			if (EncryptedToken != string.Empty) { _pollTimer.Reset(pollTime, pollTime); } // restart polltimer
+			if (!string.IsNullOrEmpty(EncryptedToken) && _pollTimer != null) { _pollTimer.Reset(pollTime, pollTime); } // restart polltimer
 			
 			try 
 			{

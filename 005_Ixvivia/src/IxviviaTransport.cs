@@ -74,7 +74,7 @@ namespace Ixvivia
 				
 				CrestronConsole.PrintLine("ReceiveDataAsync: " + receiveError);
 				
-				OnConnectionChanged(this, true);
+				if (OnConnectionChanged != null) { OnConnectionChanged(this, true); }
 			} 
 			catch (Exception e)
 			{
@@ -94,7 +94,7 @@ namespace Ixvivia
 					udpServer = null;
 				}
 				
-				OnConnectionChanged(this, false);
+				if (OnConnectionChanged != null) { OnConnectionChanged(this, false); }
 			}
 			catch (Exception e)
 			{
@@ -147,7 +147,7 @@ namespace Ixvivia
 		
 		void DataSended(UDPServer server, int numberOfBytesSent)
 		{
-			OnDataSended(this, EventArgs.Empty);
+			if (OnDataSended != null) { OnDataSended(this, EventArgs.Empty); }
 		}
 		
 		void DataReceived(UDPServer server, int numberOfBytesReceived)
@@ -161,16 +161,18 @@ namespace Ixvivia
 
 					if (EnableLogging) { CrestronConsole.PrintLine("RX: ({0}) {1} from {2}", numberOfBytesReceived, message, ip); }
 					
-					OnDataReceived(this, new DataReceivedArgs(message, ip));
+					if (OnDataReceived != null) { OnDataReceived(this, new DataReceivedArgs(message, ip)); }
 				}
-				
-				// always continue listening
-				udpServer.ReceiveDataAsync(DataReceived);
 			}
 			catch (Exception e)
 			{
 				LogError("Transport" +  ">DataReceived EX: {0}", e.Message);
 				LogError("Transport" +  ">DataReceived ST: {0}", e.StackTrace);
+			}
+			finally
+			{
+				// always continue listening, also after a packet that could not be handled
+				if (udpServer != null) { udpServer.ReceiveDataAsync(DataReceived); }
 			}
 		}
 
