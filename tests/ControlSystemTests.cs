@@ -160,7 +160,7 @@ namespace Ixvivia.Tests
 		public void S5_TopDownBottomUpPushesPositionsAndRailFeedback()
 		{
 			var shade = Start<UserModuleClass_IXVIVIA_TOP_DOWN_BOTTOM_UP>(("DEVICEID", "c5000000000000e1"), ("BATTERYLOWLEVEL", 20));
-			Enable(("c5000000000000e1", 1, 9));
+			Enable(("c5000000000000e1", 1, 9), ("c5000000000000e2", 1, 9));
 			Push(shade, "DOWN");
 			Assert.Equal(0, (int)NextCommand("c5000000000000e1", "targetPosition_T")["targetArr"][0]);
 			Assert.Equal(100, (int)NextCommand("c5000000000000e1", "targetPosition_B")["targetArr"][0]);
@@ -179,6 +179,11 @@ namespace Ixvivia.Tests
 			// TOP DOWN sends the top rail to where the bottom rail last reported.
 			Push(shade, "TOP_DOWN");
 			Assert.Equal(100, (int)NextCommand("c5000000000000e1", "targetPosition_T")["targetArr"][0]);
+
+			// After ID$ names another shade, that shade's reports drive the feedback.
+			Set(shade, "ID__DOLLAR__", "c5000000000000e2");
+			_hub.SendStatus("Report", "c5000000000000e2", Status(1, 9, positionT: 20, positionB: 60));
+			FakeHub.WaitFor(() => Out(shade, "TOP_POSITION_FB") == "20" && Out(shade, "BOTTOM_POSITION_FB") == "60");
 		}
 	}
 }

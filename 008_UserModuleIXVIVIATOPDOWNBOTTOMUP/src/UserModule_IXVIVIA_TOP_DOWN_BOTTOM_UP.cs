@@ -8,7 +8,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
     /// <summary>
     /// S+ module for one top-down/bottom-up shade. Push and analog inputs become rail commands on
     /// SHADES. Driver update events come back as position, open/closed, battery and RSSI feedback
-    /// for the device named by the DEVICEID parameter.
+    /// for the device that ID names.
     /// </summary>
     public class UserModuleClass_IXVIVIA_TOP_DOWN_BOTTOM_UP : SplusObject
     {
@@ -499,8 +499,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
             }
             
         /// <summary>
-        /// Changes the id used for outgoing commands only. Incoming updates are still matched
-        /// against the DEVICEID parameter.
+        /// Changes the id used for outgoing commands and for matching incoming updates.
         /// </summary>
         object ID__DOLLAR___OnChange_11 ( Object __EventInfo__ )
         
@@ -557,9 +556,9 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
             __context__.SourceCodeLine = 249;
             Trace( "UpdateEvent - {0}", ___arg.Id ) ; 
             __context__.SourceCodeLine = 250;
-            // The comparison is against the DEVICEID parameter, not the runtime ID, so a device
-            // renamed through ID$ gets no feedback.
-            if ( Functions.TestForTrue  ( Functions.BoolToInt ( ___arg .Id  != (CrestronString)DEVICEID ))  ) 
+            // The comparison is against the runtime ID, so a device set through ID$ gets its
+            // feedback.
+            if ( Functions.TestForTrue  ( Functions.BoolToInt ( ___arg .Id  != ID ))  ) 
                 {
                 __context__.SourceCodeLine = 250;
                 return ; 
