@@ -124,7 +124,7 @@ namespace Ixvivia.Tests
 		public void S3_TwoWayPositionAndFeedback()
 		{
 			var shade = Start<UserModuleClass_IXVIVIA_TWO_WAY>(("DEVICEID", "c3000000000000c1"), ("BATTERYLOWLEVEL", 20));
-			Enable(("c3000000000000c1", 1, 1));
+			Enable(("c3000000000000c1", 1, 1), ("c3000000000000c2", 1, 1));
 			Set(shade, "POSITION", 50);
 			JObject position = NextCommand("c3000000000000c1", "targetPosition");
 			Assert.Equal(50, (int)position["targetArr"][0]);
@@ -142,6 +142,10 @@ namespace Ixvivia.Tests
 			FakeHub.WaitFor(() => Out(shade, "UP_FB") == "1");
 			Assert.Equal("0", Out(shade, "DOWN_FB"));
 			Assert.Equal("0", Out(shade, "BATTERYLOW_FB"));
+
+			Set(shade, "ID__DOLLAR__", "c3000000000000c2");
+			_hub.SendStatus("Report", "c3000000000000c2", Status(1, 1, position: 100));
+			FakeHub.WaitFor(() => Out(shade, "CURRENTPOSITION_FB") == "100" && Out(shade, "DOWN_FB") == "1");
 		}
 
 		[Fact]

@@ -10,7 +10,7 @@ namespace UserModule_IXVIVIA_TWO_WAY
     /// <summary>
     /// S+ module for one shade: pushes and position changes go out through SHADES only while
     /// ENABLED_FB is high, and status updates from the shared Ixvivia events are filtered to this
-    /// module's DEVICEID.
+    /// module's ID.
     /// </summary>
     public class UserModuleClass_IXVIVIA_TWO_WAY : Crestron.Logos.SplusObjects.SplusObject
     {
@@ -129,8 +129,8 @@ namespace UserModule_IXVIVIA_TWO_WAY
                 if ( Functions.TestForTrue  ( ( ENABLED_FB  .Value)  ) ) 
                     {
                     __context__.SourceCodeLine = 131;
-                    // Sends to ID, which may differ from DEVICEID once ID$ has been written, while
-                    // updates are still matched against DEVICEID.
+                    // Sends to ID, which may differ from DEVICEID once ID$ has been written; updates
+                    // are matched against ID too.
                     SHADES . OpenStd ( ID .ToString()) ; 
                     }
                 
@@ -298,9 +298,9 @@ namespace UserModule_IXVIVIA_TWO_WAY
             __context__.SourceCodeLine = 165;
             Trace( "UpdateEvent - {0}", EVENTARGS.Id ) ; 
             __context__.SourceCodeLine = 166;
-            // Compared with the DEVICEID parameter, not ID, so a device id set through ID$ changes
-            // where commands go but not which updates are accepted.
-            if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( EVENTARGS.Id != DEVICEID))  ) ) 
+            // Compared with ID, so a device id set through ID$ changes both where commands go and
+            // which updates are accepted.
+            if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( EVENTARGS.Id != ID))  ) ) 
                 {
                 __context__.SourceCodeLine = 166;
                 return ; 
