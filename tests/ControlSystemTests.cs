@@ -152,12 +152,16 @@ namespace Ixvivia.Tests
 		public void S4_TwoWayAngleSendsTheAngleAndShowsItsFeedback()
 		{
 			var shade = Start<UserModuleClass_IXVIVIA_TWO_WAY_ANGLE>(("DEVICEID", "c4000000000000d1"), ("BATTERYLOWLEVEL", 20));
-			Enable(("c4000000000000d1", 1, 2));
+			Enable(("c4000000000000d1", 1, 2), ("c4000000000000d2", 1, 2));
 			Set(shade, "ANGLE", 45);
 			Assert.Equal(45, (int)NextCommand("c4000000000000d1", "targetAngle")["targetArr"][0]);
 			_hub.SendStatus("Report", "c4000000000000d1", Status(1, 2, position: 20, angle: 135));
 			FakeHub.WaitFor(() => Out(shade, "ANGLE_FB") == "135");
 			Assert.Equal("20", Out(shade, "POSITION_FB"));
+
+			Set(shade, "ID__DOLLAR__", "c4000000000000d2");
+			_hub.SendStatus("Report", "c4000000000000d2", Status(1, 2, position: 60, angle: 30));
+			FakeHub.WaitFor(() => Out(shade, "ANGLE_FB") == "30" && Out(shade, "POSITION_FB") == "60");
 		}
 
 		[Fact]

@@ -7,7 +7,7 @@ namespace UserModule_IXVIVIA_TWO_WAY_ANGLE
 {
     /// <summary>
     /// This is one SIMPL+ module instance bound to a single shade. Commands are sent only while
-    /// ENABLED_FB is high, and feedback is accepted only for DEVICEID.
+    /// ENABLED_FB is high, and feedback is accepted only for ID.
     /// </summary>
     public class UserModuleClass_IXVIVIA_TWO_WAY_ANGLE : SplusObject
     {
@@ -285,10 +285,9 @@ public void ONUPDATEEVENT ( object __sender__ )
         Trace( "UpdateEvent - {0}", E.Id ) ; 
         __context__.SourceCodeLine = 172;
         // Replies from every device arrive on one static event, so each instance drops any reply
-        // whose Id differs from the DEVICEID parameter. This compares against DEVICEID, not ID, so
-        // an id set later through ID$ changes where commands go but not which feedback is
-        // accepted.
-        if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( E .Id != DEVICEID ))  ) ) 
+        // whose Id differs from ID. An id set later through ID$ changes both where commands go
+        // and which feedback is accepted.
+        if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( E .Id != ID ))  ) ) 
             {
             __context__.SourceCodeLine = 172;
             return ; 
