@@ -18,9 +18,8 @@ namespace Telmero.Shades.Ixvivia.Paired.OneWay
 
         public override void SendMethod(string message, object[] paramaters)
         {
-            // paramaters[0] throws if the array is null or empty; the ?? only covers a null first
-            // element.
-            Log(String.Format("SendMethod - msg: {0} params: {1}", message, paramaters[0] ?? ""));
+            // Only the first parameter is logged; a null or empty array logs an empty string.
+            Log(String.Format("SendMethod - msg: {0} params: {1}", message, (paramaters != null && paramaters.Length > 0 ? paramaters[0] : null) ?? ""));
         }
 
         public override void Start()

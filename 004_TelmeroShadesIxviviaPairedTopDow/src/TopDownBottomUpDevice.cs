@@ -281,7 +281,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
 
             if (EnableLogging)
             {
-                if (sValNew == sValOld)
+                if (sValNew != sValOld)
                 {
                     CrestronConsole.PrintLine(
                         string.Format("property update - prop: {0} value: {1}",

@@ -22,8 +22,8 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
 
         public override void SendMethod(string message, object[] paramaters)
         {
-            // Indexing paramaters[0] throws when the array is null or empty.
-            Log($"SendMethod - msg: {message} params: { (paramaters[0] ?? "")}" );
+            // Only the first parameter is logged; a null or empty array logs an empty string.
+            Log($"SendMethod - msg: {message} params: { ((paramaters != null && paramaters.Length > 0 ? paramaters[0] : null) ?? "")}" );
         }
 
         public override void Start()

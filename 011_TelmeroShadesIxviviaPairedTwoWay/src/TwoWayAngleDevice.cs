@@ -153,9 +153,9 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
             var currentValueObj = (PropertyValue<T>)_properties[propertyKey];
             var currentValueStr = currentValueObj.Value.ToString();
 
-            // The log line is written only when the value is unchanged, and the update still goes
+            // The log line is written only when the value changes; an unchanged value still goes
             // ahead.
-            if ((newValue == currentValueStr) && EnableLogging)
+            if ((newValue != currentValueStr) && EnableLogging)
                 CrestronConsole.PrintLine($"property update - prop: {propertyKey} value: {newValue}");
 
             switch (propertyKey)
