@@ -145,8 +145,8 @@ namespace Telmero.Shades.Ixvivia.Paired.OneWay
             // example an int sent to a string property.
             string oldValStr = ((PropertyValue<T>)_properties[propertyKey]).Value.ToString();
 
-            // This logs only when the value is the same as before, not when it changes.
-            if (newValStr == oldValStr && EnableLogging)
+            // This logs only when the value changes.
+            if (newValStr != oldValStr && EnableLogging)
                 CrestronConsole.PrintLine(string.Format("property update - prop: {0} value: {1}", propertyKey, newValStr));
 
             // Written on every call, not only for unknown keys.
