@@ -27,34 +27,34 @@ namespace Ixvivia
 			msgID = getTime();
 		}
 		
-		public DriverCommand(string m, string t, string tk, string op, int arg)
+		public DriverCommand(string mac, string deviceType, string accessToken, string operation, int value)
 		{
 			msgType = "WriteDevice";
 			msgID = getTime();
 			
-			mac = m;
-			AccessToken = tk;
-			deviceType = t;
+			this.mac = mac;
+			AccessToken = accessToken;
+			this.deviceType = deviceType;
 			
-			targetArr = new int[]{arg};
+			targetArr = new int[]{value};
 			
-			service = op;
-			method = "Write" + op.Substring(0,1).ToUpper() + op.Substring(1);
+			service = operation;
+			method = "Write" + operation.Substring(0,1).ToUpper() + operation.Substring(1);
 		}
 		
-		public DriverCommand(string m, string t, string tk, string op, int p, int a)
+		public DriverCommand(string mac, string deviceType, string accessToken, string operation, int position, int angle)
 		{
 			msgType = "WriteDevice";
 			msgID = getTime();
 			
-			mac = m;
-			AccessToken = tk;
-			deviceType = t;
+			this.mac = mac;
+			AccessToken = accessToken;
+			this.deviceType = deviceType;
 			
-			targetArr = new int[]{p, a};
+			targetArr = new int[]{position, angle};
 			
-			service = op;
-			method = "Write" + op.Substring(0,1).ToUpper() + op.Substring(1);
+			service = operation;
+			method = "Write" + operation.Substring(0,1).ToUpper() + operation.Substring(1);
 		}
 		
 		string getTime()

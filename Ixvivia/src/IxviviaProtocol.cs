@@ -15,7 +15,7 @@ namespace Ixvivia
 	{		
 		void SetEncrypt()
 		{
-			if (EnableLogging) { CrestronConsole.PrintLine("Protocol " +  "> SetEncrypt"); }
+			if (EnableLogging) { CrestronConsole.PrintLine("Protocol > SetEncrypt"); }
 
 			if (SecretKey == string.Empty || Token == string.Empty) { return; }
 
@@ -34,10 +34,10 @@ namespace Ixvivia
 				byte[] tokenbytes = System.Text.Encoding.UTF8.GetBytes(Token);
 				byte[] keybytes = System.Text.Encoding.ASCII.GetBytes(SecretKey);
 
-				var decryptor = new RijndaelManaged { Mode = CipherMode.ECB, Padding = PaddingMode.PKCS7, KeySize = 128 };
-				using (var decrypt = decryptor.CreateEncryptor(keybytes, null)) 
+				var aes = new RijndaelManaged { Mode = CipherMode.ECB, Padding = PaddingMode.PKCS7, KeySize = 128 };
+				using (var encryptor = aes.CreateEncryptor(keybytes, null)) 
 				{
-					byte[] encodedTokenBytes = decrypt.TransformFinalBlock(tokenbytes, 0, tokenbytes.Length);
+					byte[] encodedTokenBytes = encryptor.TransformFinalBlock(tokenbytes, 0, tokenbytes.Length);
 					EncryptedToken = BitConverter.ToString(encodedTokenBytes).Replace("-", string.Empty).Substring(0, 32);
 					if (EncryptedToken != string.Empty) { _pollTimer.Reset(1000, pollTime); }
 				}
@@ -45,8 +45,8 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Protocol" +  ">SetEncrypt EX: {0}", e.Message);
-				LogError("Protocol" +  ">SetEncrypt ST: {0}", e.StackTrace);
+				LogError("Protocol>SetEncrypt EX: {0}", e.Message);
+				LogError("Protocol>SetEncrypt ST: {0}", e.StackTrace);
 			}
 		}
 
@@ -70,7 +70,7 @@ namespace Ixvivia
 		readonly ushort SecretKeyLength = 16;
 		readonly ushort TokenLength = 16;
 
-		Crestron.SimplSharp.CTimer _pollTimer;
+		CTimer _pollTimer;
 		uint pollTime = 60000;
 
 		bool IsStartup = true;
@@ -81,7 +81,7 @@ namespace Ixvivia
 
 		public void Init(string secret, IxviviaTransport transport)
 		{
-			CrestronConsole.PrintLine("Protocol " +  "> Init");
+			CrestronConsole.PrintLine("Protocol > Init");
 
 			SecretKey = secret;
 
@@ -99,22 +99,22 @@ namespace Ixvivia
 				_transport.OnDataSended += DataSended;
 				
 				_transport.Init();
-				CrestronConsole.PrintLine("Protocol" +  "> Init Transport");
+				CrestronConsole.PrintLine("Protocol> Init Transport");
 				_transport.Start();
-				CrestronConsole.PrintLine("Protocol" +  "> Start Transport");
+				CrestronConsole.PrintLine("Protocol> Start Transport");
 				
-				_pollTimer = new Crestron.SimplSharp.CTimer(PollTimerCallback, Timeout.Infinite);
+				_pollTimer = new CTimer(PollTimerCallback, Timeout.Infinite);
 			} 
 			catch (Exception e)
 			{
-				LogError("Protocol" +  ">Init EX: {0}", e.Message);
-				LogError("Protocol" +  ">Init ST: {0}", e.StackTrace);
+				LogError("Protocol>Init EX: {0}", e.Message);
+				LogError("Protocol>Init ST: {0}", e.StackTrace);
 			}
 		}
 
 		public void Stop()
 		{
-			CrestronConsole.PrintLine("Protocol" +  "> Stop");
+			CrestronConsole.PrintLine("Protocol> Stop");
 
 			ConnectionChanged(this, false);
 
@@ -135,16 +135,16 @@ namespace Ixvivia
 			} 
 			catch (Exception e) 
 			{
-				LogError("Protocol" +  ">Stop EX: {0}", e.Message);
-				LogError("Protocol" +  ">Stop ST: {0}", e.StackTrace);
+				LogError("Protocol>Stop EX: {0}", e.Message);
+				LogError("Protocol>Stop ST: {0}", e.StackTrace);
 			}
 		}
 
 		public void SetLogging(ushort enable)
 		{
-			CrestronConsole.PrintLine("Protocol" +  "> Logging: ({0})", enable);
+			CrestronConsole.PrintLine("Protocol> Logging: ({0})", enable);
 
-			EnableLogging = enable == 1 ? true : false;
+			EnableLogging = enable == 1;
 		}
 
 		void ConnectionChanged(object sender, bool connection)
@@ -154,18 +154,18 @@ namespace Ixvivia
 
 		public void DataSended(object sender, EventArgs e)
 		{
-			if (EnableLogging) { CrestronConsole.PrintLine("Protocol" +  "> DataSended"); }
+			if (EnableLogging) { CrestronConsole.PrintLine("Protocol> DataSended"); }
 		}
 
 		public void DataReceived(object sender, DataReceivedArgs args)
 		{
-			string m_msg = args.IncomingDataBuffer;
+			string received = args.IncomingDataBuffer;
 			
-			if (EnableLogging) { CrestronConsole.PrintLine("Protocol" +  "> DataReceived: ({0}) {1}", m_msg.Length, m_msg); }
+			if (EnableLogging) { CrestronConsole.PrintLine("Protocol> DataReceived: ({0}) {1}", received.Length, received); }
 			
 			try 
 			{
-				JObject parsed = JObject.Parse(m_msg);
+				JObject parsed = JObject.Parse(received);
 				
 				JToken actionResult;
 				if (parsed.TryGetValue("actionResult", out actionResult)) 
@@ -205,14 +205,14 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Protocol" +  ">DataReceived EX: {0}", e.Message);
-				LogError("Protocol" +  ">DataReceived ST: {0}", e.StackTrace);
+				LogError("Protocol>DataReceived EX: {0}", e.Message);
+				LogError("Protocol>DataReceived ST: {0}", e.StackTrace);
 			}
 		}
 
 		public void SendCommand(string id, string cmd, string arg)
 		{
-			if (EnableLogging) { CrestronConsole.PrintLine("Protocol" +  "> SendCommand id: {0} cmd: {1} arg: {2}", id, cmd, arg); }
+			if (EnableLogging) { CrestronConsole.PrintLine("Protocol> SendCommand id: {0} cmd: {1} arg: {2}", id, cmd, arg); }
 			
 			if (!string.IsNullOrEmpty(EncryptedToken) && _pollTimer != null) { _pollTimer.Reset(pollTime, pollTime); } // restart polltimer
 			
@@ -225,8 +225,8 @@ namespace Ixvivia
 			} 
 			catch (Exception e) 
 			{
-				LogError("Protocol" +  ">SendCommand EX: {0}", e.Message);
-				LogError("Protocol" +  ">SendCommand ST: {0}", e.StackTrace);
+				LogError("Protocol>SendCommand EX: {0}", e.Message);
+				LogError("Protocol>SendCommand ST: {0}", e.StackTrace);
 			}
 		}
 
@@ -239,9 +239,9 @@ namespace Ixvivia
 		{
 			if (deviceDict.ContainsKey(mac)) 
 			{
-				string dt = deviceDict[mac].DeviceType;
+				string deviceType = deviceDict[mac].DeviceType;
 				
-				DriverCommand msg = new DriverCommand(mac, dt, EncryptedToken, "operation", 5);
+				DriverCommand msg = new DriverCommand(mac, deviceType, EncryptedToken, "operation", 5);
 				
 				SendDriverCommand(msg);
 			}
@@ -263,8 +263,8 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Protocol" +  ">SendDriverCommand EX: {0}", e.Message);
-				LogError("Protocol" +  ">SendDriverCommand ST: {0}", e.StackTrace);
+				LogError("Protocol>SendDriverCommand EX: {0}", e.Message);
+				LogError("Protocol>SendDriverCommand ST: {0}", e.StackTrace);
 			}
 		}
 
@@ -272,7 +272,7 @@ namespace Ixvivia
 		{
 			if (EnableLogging) { CrestronConsole.PrintLine("ProcessUpdate: " + gateway); }
 
-			bool b = false;
+			bool needRefresh = false;
 			
 			try 
 			{
@@ -287,11 +287,9 @@ namespace Ixvivia
 					return false;
 				}
 				
-				Dictionary<string, ushort> updMembers = new Dictionary<string, ushort>();
+				needRefresh = deviceDict[mac].Update(new DriverResponse(type).Init(data), out Dictionary<string, ushort> updMembers);
 				
-				b = deviceDict[mac].Update(new DriverResponse(type).Init(data), out updMembers);
-				
-				if (IsStartup || b)
+				if (IsStartup || needRefresh)
 				{
 					if (DriverResponseUpdated != null)
 					{
@@ -313,11 +311,11 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Protocol" +  ">ProcessUpdate EX: {0}", e.Message);
-				LogError("Protocol" +  ">ProcessUpdate ST: {0}", e.StackTrace);
+				LogError("Protocol>ProcessUpdate EX: {0}", e.Message);
+				LogError("Protocol>ProcessUpdate ST: {0}", e.StackTrace);
 			}
 
-			return b;
+			return needRefresh;
 		}
 
 		void ProcessGetDeviceListAck(string gateway, JObject parsed)
@@ -338,14 +336,14 @@ namespace Ixvivia
 				
 				foreach (JToken device in data)
 				{
-					string m = (string)device.SelectToken("mac");
-					string t = (string)device.SelectToken("deviceType");
+					string mac = (string)device.SelectToken("mac");
+					string deviceType = (string)device.SelectToken("deviceType");
 
-					if (!deviceDict.ContainsKey(m) && m != gateway)
+					if (!deviceDict.ContainsKey(mac) && mac != gateway)
 					{
-						CrestronConsole.PrintLine("*** device list >> type: {0} mac: {1} ***", t, m);
+						CrestronConsole.PrintLine("*** device list >> type: {0} mac: {1} ***", deviceType, mac);
 
-						deviceDict.Add(m, new DriverResponse(t));						
+						deviceDict.Add(mac, new DriverResponse(deviceType));						
 						count++;
 					}
 				}
@@ -355,8 +353,8 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Protocol" +  ">ProcessGetDeviceListAck EX: {0}", e.Message);
-				LogError("Protocol" +  ">ProcessGetDeviceListAck ST: {0}", e.StackTrace);
+				LogError("Protocol>ProcessGetDeviceListAck EX: {0}", e.Message);
+				LogError("Protocol>ProcessGetDeviceListAck ST: {0}", e.StackTrace);
 			}
 		}
 
@@ -374,9 +372,9 @@ namespace Ixvivia
 					case "targetPosition_A":
 					{
 						string[] pars = par.Split('|');
-						int p = int.Parse(pars[0]);
-						int t = int.Parse(pars[1]);
-						msg = new DriverCommand(id, deviceDict[id].DeviceType, EncryptedToken, "targetPosition", p, t);
+						int position = int.Parse(pars[0]);
+						int angle = int.Parse(pars[1]);
+						msg = new DriverCommand(id, deviceDict[id].DeviceType, EncryptedToken, "targetPosition", position, angle);
 						break;
 					}
 
@@ -400,8 +398,8 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Protocol" +  ">CreateMessage EX: {0}", e.Message);
-				LogError("Protocol" +  ">CreateMessage ST: {0}", e.StackTrace);
+				LogError("Protocol>CreateMessage EX: {0}", e.Message);
+				LogError("Protocol>CreateMessage ST: {0}", e.StackTrace);
 			}
 			return msg;
 		}
@@ -410,7 +408,7 @@ namespace Ixvivia
 		{
 			if (EnableLogging)
 			{
-				CrestronConsole.PrintLine("DriverProtocol" +  " > PollTimerCallback");
+				CrestronConsole.PrintLine("DriverProtocol > PollTimerCallback");
 				
 				CrestronConsole.PrintLine("deviceDict");
 				foreach (KeyValuePair<string, DriverResponse> pair in deviceDict) { CrestronConsole.PrintLine("key: " + pair.Key + " val: " + pair.Value); }
@@ -419,7 +417,7 @@ namespace Ixvivia
 				foreach (KeyValuePair<string, int> pair in gatewayDict) { CrestronConsole.PrintLine("key: " + pair.Key + " val: " + pair.Value); }
 			}
 			
-			foreach (string k in deviceDict.Keys) { SendDeviceQuery(k); }
+			foreach (string mac in deviceDict.Keys) { SendDeviceQuery(mac); }
 			
 			SendDeviceListCommand();
 		}

@@ -40,7 +40,7 @@ namespace Ixvivia
 
 		public void Init()
 		{
-			CrestronConsole.PrintLine("Transport" +  "> Initialize");
+			CrestronConsole.PrintLine("Transport> Initialize");
 			
 			try 
 			{
@@ -55,8 +55,8 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Transport" +  ">Init EX: {0}", e.Message);
-				LogError("Transport" +  ">Init ST: {0}", e.StackTrace);
+				LogError("Transport>Init EX: {0}", e.Message);
+				LogError("Transport>Init ST: {0}", e.StackTrace);
 			}
 		}
 
@@ -78,8 +78,8 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Transport" +  ">Start EX: {0}", e.Message);
-				LogError("Transport" +  ">Start ST: {0}", e.StackTrace);
+				LogError("Transport>Start EX: {0}", e.Message);
+				LogError("Transport>Start ST: {0}", e.StackTrace);
 			}
 		}
 
@@ -98,15 +98,15 @@ namespace Ixvivia
 			}
 			catch (Exception e)
 			{
-				LogError("Transport" +  ">Stop EX: {0}", e.Message);
-				LogError("Transport" +  ">Stop ST: {0}", e.StackTrace);
+				LogError("Transport>Stop EX: {0}", e.Message);
+				LogError("Transport>Stop ST: {0}", e.StackTrace);
 			}
 		}
 		
 		public void SetLogging(ushort enable)
 		{
-			CrestronConsole.PrintLine("Transport" +  "> Logging: ({0})", enable);
-			EnableLogging = enable == 1 ? true : false;
+			CrestronConsole.PrintLine("Transport> Logging: ({0})", enable);
+			EnableLogging = enable == 1;
 		}
 		
 		public void GetDeviceList()
@@ -140,8 +140,8 @@ namespace Ixvivia
 			} 
 			catch (Exception e)
 			{
-				LogError("Transport" +  ">Send EX: {0}", e.Message);
-				LogError("Transport" +  ">Send ST: {0}", e.StackTrace);
+				LogError("Transport>Send EX: {0}", e.Message);
+				LogError("Transport>Send ST: {0}", e.StackTrace);
 			}
 		}
 		
@@ -166,8 +166,8 @@ namespace Ixvivia
 			}
 			catch (Exception e)
 			{
-				LogError("Transport" +  ">DataReceived EX: {0}", e.Message);
-				LogError("Transport" +  ">DataReceived ST: {0}", e.StackTrace);
+				LogError("Transport>DataReceived EX: {0}", e.Message);
+				LogError("Transport>DataReceived ST: {0}", e.StackTrace);
 			}
 			finally
 			{
