@@ -55,7 +55,7 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 
 			_pairedDevices = new Dictionary<string, IPairedDevice>();
 			_deviceFactory = new DriverFactory();
-			_pollTimer = new CTimer(PollTimerCallback, -1);
+			_pollTimer = new CTimer(PollTimerCallback, Timeout.Infinite);
 			PollTime = 60000;
 		}
 
@@ -473,7 +473,7 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 			if (deviceDict.ContainsKey(mac))
 			{
 				string devicetype = deviceDict[mac].DeviceType;
-				DriverMessage driverMessage = new DriverMessage(mac, devicetype, EncryptedToken, "operation", 5);
+				DriverMessage driverMessage = new DriverMessage(mac, devicetype, EncryptedToken, DriverMessage.Operation.Status);
 				SendDriverMessage(driverMessage);
 			}
 		}
@@ -488,11 +488,11 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 			switch (args.Status)
 			{
 				case DeviceStatus.Added:
-					AddSamplePairedDevice(args.Device);
+					AddPairedDevice(args.Device);
 					break;
 
 				case DeviceStatus.Updated:
-					UpdateSamplePairedDevice(args.Device);
+					UpdatePairedDevice(args.Device);
 					break;
 
 				case DeviceStatus.Removed:
@@ -505,10 +505,10 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
         /// This method create the device IPairedDevice. 
         /// </summary>
         /// <param name="pairedDevice"></param>
-        void AddSamplePairedDevice(IPairedDevice pairedDevice)
+        void AddPairedDevice(IPairedDevice pairedDevice)
         {
 			if (EnableLogging)
-				CrestronConsole.PrintLine("GatewayProtocol > AddSamplePairedDevice");
+				CrestronConsole.PrintLine("GatewayProtocol > AddPairedDevice");
 
 			pairedDevice.SetConnectionStatus(IsConnected);
             pairedDevice.SendCommandEvent += this.OnSendCommand;
@@ -607,10 +607,10 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 			return message;
 		}
 
-        void UpdateSamplePairedDevice(IPairedDevice updatedPairedDevice)
+        void UpdatePairedDevice(IPairedDevice updatedPairedDevice)
         {
 			if (EnableLogging)
-				CrestronConsole.PrintLine("GatewayProtocol > UpdateSamplePairedDevice");
+				CrestronConsole.PrintLine("GatewayProtocol > UpdatePairedDevice");
 
 			updatedPairedDevice.SetConnectionStatus(IsConnected);
             UpdatePairedDevice(updatedPairedDevice.PairedDeviceInformation.Id, updatedPairedDevice.PairedDeviceInformation);

@@ -172,7 +172,7 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 				// throwing.
 				if (_udpclient == null)
 				{
-					LogError("_udpclient is {0}", "null");
+					LogError("_udpclient is null");
 					return;
 				}
 
