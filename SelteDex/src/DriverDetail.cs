@@ -31,7 +31,7 @@ namespace SelteDex
         public int BatteryLevel { get; set; }
 
         /// <summary>
-        /// 0 单向;1 双向
+        /// 0 one-way; 1 two-way
         /// </summary>
         [JsonProperty("wirelessMode")]
         public int WirelessMode { get; set; }

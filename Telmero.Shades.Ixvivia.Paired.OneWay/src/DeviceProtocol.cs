@@ -38,8 +38,7 @@ namespace Telmero.Shades.Ixvivia.Paired.OneWay
 
         public override void SetUserAttribute(string attributeId, bool attributeValue)
         {
-            string val = attributeValue.ToString();
-            Log(String.Format("SetUserAttribute (bool) - id: {0} value: {1}", attributeId, val));
+            Log(String.Format("SetUserAttribute (bool) - id: {0} value: {1}", attributeId, attributeValue.ToString()));
         }
 
         public override void SetUserAttribute(string attributeId, ushort attributeValue)

@@ -10,7 +10,7 @@ namespace Telmero.Shades.Ixvivia.Paired.OneWay
     {
         public DeviceTransport()
         {
-            Log(String.Format("Transport ctor" ));
+            Log("Transport ctor");
 
             // Marked connected from the start, since there is no link to open.
             IsConnected = true;

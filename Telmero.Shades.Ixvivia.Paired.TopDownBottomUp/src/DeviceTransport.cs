@@ -13,7 +13,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
         public DeviceTransport()
         {
             // Outgoing traffic goes through gateway events, not this transport.
-            Log(string.Format("Transport ctor"));
+            Log("Transport ctor");
             // Marked connected at once, since no physical link is opened.
             IsConnected = true;
         }
@@ -38,7 +38,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
         /// </summary>
         public override void Start()
         {
-            Log(string.Format("Transport Start"));
+            Log("Transport Start");
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
         /// </summary>
         public override void Stop()
         {
-            Log(string.Format("Transport Stop"));
+            Log("Transport Stop");
         }
     } // DeviceTransport
 }  //  Telmero.Shades.Ixvivia.Paired.TopDownBottomUp

@@ -298,14 +298,13 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
                 // is at 100). Otherwise TopClosed fires only when the new value is 0.
                 case "currentPositionT":
                     {
-                        var aPosPrevB = ((PropertyValue<int>)_properties["currentPositionB"]).Value.ToString();
-                        var sPosCurrT = sValOld;
+                        var bottomPosition = ((PropertyValue<int>)_properties["currentPositionB"]).Value.ToString();
 
-                        if (sPosCurrT == "0" && sValNew != "0")
+                        if (sValOld == "0" && sValNew != "0")
                         {
                             TopOpened?.Invoke();
 
-                            if (aPosPrevB == "100")
+                            if (bottomPosition == "100")
                             {
                                 Opened?.Invoke();
                             }
@@ -316,7 +315,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
                             {
                                 TopClosed?.Invoke();
 
-                                if (aPosPrevB == "100")
+                                if (bottomPosition == "100")
                                 {
                                     Closed?.Invoke();
                                 }
@@ -330,14 +329,13 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
                 // Opened/Closed also require the top rail to be at 0.
                 case "currentPositionB":
                     {
-                        var aPosPrevT = ((PropertyValue<int>)_properties["currentPositionT"]).Value.ToString();
-                        var sPosCurrB = sValOld;
+                        var topPosition = ((PropertyValue<int>)_properties["currentPositionT"]).Value.ToString();
 
-                        if (sPosCurrB == "100" && sValNew != "100")
+                        if (sValOld == "100" && sValNew != "100")
                         {
                             BottomOpened?.Invoke();
 
-                            if (aPosPrevT == "0")
+                            if (topPosition == "0")
                             {
                                 Opened?.Invoke();
                             }
@@ -348,7 +346,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TopDownBottomUp
                             {
                                 BottomClosed?.Invoke();
 
-                                if (aPosPrevT == "0")
+                                if (topPosition == "0")
                                 {
                                     Closed?.Invoke();
                                 }

@@ -16,7 +16,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
     public class DeviceTransport : ATransportDriver
     {
         public DeviceTransport() {
-            Log($"Transport ctor");
+            Log("Transport ctor");
             this.IsConnected = true;
         }
 

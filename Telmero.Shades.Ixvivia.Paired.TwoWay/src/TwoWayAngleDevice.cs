@@ -81,7 +81,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
                 CustomLogger = this.InternalCustomLogger,
             };
 
-            deviceProtocol.AttributeEvent += new DeviceProtocol.AttributeEventHandler(this.OnAttributeChange);
+            deviceProtocol.AttributeEvent += this.OnAttributeChange;
             deviceProtocol.Initialize(this.DriverData);
 
             this.DeviceProtocol = deviceProtocol;
@@ -314,9 +314,9 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
 			try
 			{
                 // With no parameters, "0" is sent as the target.
-                string strPrams = parameters != null && parameters.Length > 0 ? parameters[0] : "0";
+                string param = parameters != null && parameters.Length > 0 ? parameters[0] : "0";
 
-                Log($"OUT_CMD id: {this._id} Command: {command} params: {strPrams}");
+                Log($"OUT_CMD id: {this._id} Command: {command} params: {param}");
 
                 switch (command)
 				{
@@ -325,7 +325,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
                             // SendCommandEvent is invoked without a null check. With no subscriber
                             // the NullReferenceException is caught below and the result becomes
                             // Error.
-                            SendCommandEvent((object)this, new CommandEventArgs( this._id, "operation", "1"));
+                            SendCommandEvent(this, new CommandEventArgs( this._id, "operation", "1"));
                             ((PropertyValue<int>)this._properties["currentPosition"]).Value = 0;
                             ((PropertyValue<int>)this._properties["currentAngle"]).Value = 0;
                             this.Commit();
@@ -334,7 +334,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
 
                     case "close":
                         {
-                            SendCommandEvent((object)this, new CommandEventArgs(this._id, "operation", "0"));
+                            SendCommandEvent(this, new CommandEventArgs(this._id, "operation", "0"));
                             ((PropertyValue<int>)this._properties["currentPosition"]).Value = 100;
                             ((PropertyValue<int>)this._properties["currentAngle"]).Value = 180;
                             this.Commit();
@@ -343,19 +343,19 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWayAngle
 
                     case "stop":
                         {
-                            SendCommandEvent((object)this, new CommandEventArgs(this._id, "operation", "2"));
+                            SendCommandEvent(this, new CommandEventArgs(this._id, "operation", "2"));
                         }
                     break;
 
                     case "currentPosition":
                         {
-                            SendCommandEvent((object)this, new CommandEventArgs(this._id, "targetPosition", strPrams));
+                            SendCommandEvent(this, new CommandEventArgs(this._id, "targetPosition", param));
                         }
                         break;
 
                     case "currentAngle":
                         {
-                            SendCommandEvent((object)this, new CommandEventArgs(this._id, "targetAngle", strPrams));
+                            SendCommandEvent(this, new CommandEventArgs(this._id, "targetAngle", param));
                         }
                         break;
 

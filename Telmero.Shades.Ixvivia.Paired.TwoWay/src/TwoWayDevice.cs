@@ -82,7 +82,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWay
                 CustomLogger = this.InternalCustomLogger,
             };
 
-            deviceProtocol.AttributeEvent += new DeviceProtocol.AttributeEventHandler(this.OnAttributeChange);
+            deviceProtocol.AttributeEvent += this.OnAttributeChange;
             deviceProtocol.Initialize(this.DriverData);
 
             this.DeviceProtocol = deviceProtocol;
@@ -309,9 +309,9 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWay
 			try
 			{
                 // With no parameters, "0" is sent as the target.
-                string strPrams = parameters != null && parameters.Length > 0 ? parameters[0] : "0";
+                string param = parameters != null && parameters.Length > 0 ? parameters[0] : "0";
 
-                Log($"OUT_CMD id: {this._id} Command: {command} params: {strPrams}");
+                Log($"OUT_CMD id: {this._id} Command: {command} params: {param}");
 
                 switch (command)
 				{
@@ -320,7 +320,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWay
                             // SendCommandEvent is invoked without a null check. With no subscriber
                             // the NullReferenceException is caught below and the result becomes
                             // Error.
-                            SendCommandEvent((object)this, new CommandEventArgs( this._id, "operation", "1"));
+                            SendCommandEvent(this, new CommandEventArgs( this._id, "operation", "1"));
                             ((PropertyValue<int>)this._properties["currentPosition"]).Value = 0;
                             this.Commit();
                         }
@@ -328,7 +328,7 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWay
 
                     case "close":
                         {
-                            SendCommandEvent((object)this, new CommandEventArgs(this._id, "operation", "0"));
+                            SendCommandEvent(this, new CommandEventArgs(this._id, "operation", "0"));
                             ((PropertyValue<int>)this._properties["currentPosition"]).Value = 100;
                             this.Commit();
                         }
@@ -336,13 +336,13 @@ namespace Telmero.Shades.Ixvivia.Paired.TwoWay
 
                     case "stop":
                         {
-                            SendCommandEvent((object)this, new CommandEventArgs(this._id, "operation", "2"));
+                            SendCommandEvent(this, new CommandEventArgs(this._id, "operation", "2"));
                         }
                     break;
 
                     case "currentPosition":
                         {
-                            SendCommandEvent((object)this, new CommandEventArgs(this._id, "targetPosition", strPrams));
+                            SendCommandEvent(this, new CommandEventArgs(this._id, "targetPosition", param));
                         }
                         break;
 
