@@ -338,7 +338,7 @@ namespace UserModule_IXVIVIA_COMMUNICATIONS
     
         { 
         // Returns 1 for null and 0 otherwise, an int in place of a bool for S+ callers.
-        if ( ! ( ( object )( obj ) == null ) ) 
+        if ( ! ( obj == null ) ) 
             { 
             return (int)( 0) ; 
             } 

@@ -40,7 +40,7 @@ namespace UserModule_IXVIVIA_ONE_WAY
 				{
 					SplusExecutionContext context = SplusThreadStartCode(eventArgs);
 					context.SourceCodeLine = 93;
-					Trace("[{0:d}] Sending UP to {1}", new object[] { (ushort)ENABLED_FB.Value, ID });
+					Trace("[{0:d}] Sending UP to {1}", (ushort)ENABLED_FB.Value, ID);
 					context.SourceCodeLine = 94;
 					// Commands are dropped, not queued, while the driver reports not ready; the
 					// trace above still logs the attempt with the current ready flag.
@@ -71,7 +71,7 @@ namespace UserModule_IXVIVIA_ONE_WAY
 				{
 					SplusExecutionContext context = SplusThreadStartCode(eventArgs);
 					context.SourceCodeLine = 99;
-					Trace("[{0:d}] Sending DOWN to {1}", new object[] { (ushort)ENABLED_FB.Value, ID });
+					Trace("[{0:d}] Sending DOWN to {1}", (ushort)ENABLED_FB.Value, ID);
 					context.SourceCodeLine = 100;
 					if (Functions.TestForTrue(ENABLED_FB.Value))
 					{
@@ -100,7 +100,7 @@ namespace UserModule_IXVIVIA_ONE_WAY
 				{
 					SplusExecutionContext context = SplusThreadStartCode(eventArgs);
 					context.SourceCodeLine = 105;
-					Trace("[{0:d}] Sending STOP to {1}", new object[] { (ushort)ENABLED_FB.Value, ID });
+					Trace("[{0:d}] Sending STOP to {1}", (ushort)ENABLED_FB.Value, ID);
 					context.SourceCodeLine = 106;
 					if (Functions.TestForTrue(ENABLED_FB.Value))
 					{
@@ -129,11 +129,11 @@ namespace UserModule_IXVIVIA_ONE_WAY
 				{
 					SplusExecutionContext context = SplusThreadStartCode(eventArgs);
 					context.SourceCodeLine = 111;
-					Trace("Using {0} as the device id", new object[] { ID__DOLLAR__ });
+					Trace("Using {0} as the device id", ID__DOLLAR__);
 					context.SourceCodeLine = 112;
 					// ID holds at most 16 ASCII characters, matching the ID$ input width, so the
 					// copy fits.
-					ID.UpdateValue((CrestronString)ID__DOLLAR__);
+					ID.UpdateValue(ID__DOLLAR__);
 				}
 				catch (Exception ex)
 				{
@@ -180,7 +180,7 @@ namespace UserModule_IXVIVIA_ONE_WAY
 					context.SourceCodeLine = 128;
 					// The startup parameter seeds ID; a later change on ID$ overwrites it, and the
 					// parameter is not reapplied afterwards.
-					ID.UpdateValue((CrestronString)DEVICEID);
+					ID.UpdateValue(DEVICEID);
 					context.SourceCodeLine = 129;
 					try
 					{

@@ -213,7 +213,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 169;
-                    ; SHADES.PositionTop ( ((object)(ID)).ToString(), (ushort) ( 0 )) ;
+                    SHADES.PositionTop ( ID.ToString(), (ushort) ( 0 )) ;
                     }
                 
                 __context__.SourceCodeLine = 170;
@@ -222,7 +222,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 170;
-                    ; SHADES.PositionBot ( ((object)(ID)).ToString(), (ushort) ( 0 )) ;
+                    SHADES.PositionBot ( ID.ToString(), (ushort) ( 0 )) ;
                     }
                 
                 
@@ -247,14 +247,14 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 175;
-                    ; SHADES.PositionTop ( ((object)(ID)).ToString(), (ushort) ( 0 )) ;
+                    SHADES.PositionTop ( ID.ToString(), (ushort) ( 0 )) ;
                     }
                 
                 __context__.SourceCodeLine = 176;
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 176;
-                    ; SHADES.PositionBot ( ((object)(ID)).ToString(), (ushort) ( 100 )) ;
+                    SHADES.PositionBot ( ID.ToString(), (ushort) ( 100 )) ;
                     }
                 
                 
@@ -278,14 +278,14 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 181;
-                    ; SHADES.StopTop ( ((object)(ID)).ToString()) ;
+                    SHADES.StopTop ( ID.ToString()) ;
                     }
                 
                 __context__.SourceCodeLine = 182;
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 182;
-                    ; SHADES.StopBot ( ((object)(ID)).ToString()) ;
+                    SHADES.StopBot ( ID.ToString()) ;
                     }
                 
                 
@@ -310,7 +310,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 189;
-                    ; SHADES.PositionTop ( ((object)(ID)).ToString(), (ushort) ( 0 )) ;
+                    SHADES.PositionTop ( ID.ToString(), (ushort) ( 0 )) ;
                     }
                 
                 
@@ -339,7 +339,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                     __context__.SourceCodeLine = 195;
                     // BOTTOM_POSITION_FB only changes on driver updates. Before the first update
                     // it is still 0.
-                    ; SHADES.PositionTop ( ((object)(ID)).ToString(), (ushort)( BOTTOM_POSITION_FB.Value )) ;
+                    SHADES.PositionTop ( ID.ToString(), (ushort)( BOTTOM_POSITION_FB.Value )) ;
                     }
                 
                 
@@ -362,7 +362,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 201;
-                    ; SHADES.StopTop ( ((object)(ID)).ToString()) ;
+                    SHADES.StopTop ( ID.ToString()) ;
                     }
                 
                 
@@ -389,7 +389,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 208;
-                    ; SHADES.PositionBot ( ((object)(ID)).ToString(), (ushort)( TOP_POSITION_FB.Value )) ;
+                    SHADES.PositionBot ( ID.ToString(), (ushort)( TOP_POSITION_FB.Value )) ;
                     }
                 
                 
@@ -415,7 +415,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 215;
-                    ; SHADES.PositionBot ( ((object)(ID)).ToString(), (ushort) ( 100 )) ;
+                    SHADES.PositionBot ( ID.ToString(), (ushort) ( 100 )) ;
                     }
                 
                 
@@ -438,7 +438,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 221;
-                    ; SHADES.StopBot ( ((object)(ID)).ToString()) ;
+                    SHADES.StopBot ( ID.ToString()) ;
                     }
                 
                 
@@ -465,7 +465,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 227;
-                    ; SHADES.PositionTop ( ((object)(ID)).ToString(), (ushort)( TOP_POSITION  .UshortValue )) ;
+                    SHADES.PositionTop ( ID.ToString(), (ushort)( TOP_POSITION  .UshortValue )) ;
                     }
                 
                 
@@ -488,7 +488,7 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
                 if ( Functions.TestForTrue  ( ENABLED_FB  .Value ) ) 
                     {
                     __context__.SourceCodeLine = 233;
-                    ; SHADES.PositionBot ( ((object)(ID)).ToString(), (ushort)( BOTTOM_POSITION  .UshortValue )) ;
+                    SHADES.PositionBot ( ID.ToString(), (ushort)( BOTTOM_POSITION  .UshortValue )) ;
                     }
                 
                 
@@ -782,24 +782,23 @@ namespace UserModule_IXVIVIA_TOP_DOWN_BOTTOM_UP
 /// </summary>
 public class __CEvent__ : CEvent
 {
-    public __CEvent__() : base() {}
+    public __CEvent__() {}
     
         public void Close()
         {
             base.Close();
-            return;
         }
         
         public new Int32 Reset()
         {
-            return (Int32)(base.Reset() == true ? 1 : 0);
+            return base.Reset() ? 1 : 0;
             
         }
         
         /// <returns>0 if it fails, 1 if it succeeds.</returns>
         public new Int32 Set()
         {
-            return (Int32)(base.Set() == true ? 1 : 0);
+            return base.Set() ? 1 : 0;
             
         }
         
@@ -808,7 +807,7 @@ public class __CEvent__ : CEvent
         /// </summary>
         public new Int32 Wait(Int32 timeOutInMs)
         {
-            return (Int32)(base.Wait(timeOutInMs) == true ? 1 : 0);
+            return base.Wait(timeOutInMs) ? 1 : 0;
             
         }
         
@@ -819,25 +818,22 @@ public class __CEvent__ : CEvent
 /// </summary>
 public class __CMutex__ : CMutex
 {
-    public __CMutex__() : base() {}
+    public __CMutex__() {}
     
         public void Close()
         {
             base.Close();
-            return;
         }
         
         public new void ReleaseMutex()
         {
             base.ReleaseMutex();
-            return;
-            
         }
         
         /// <returns>0 if it fails, 1 if it succeeds.</returns>
         public new Int32 WaitForMutex()
         {
-            return (Int32)(base.WaitForMutex() == true ? 1 : 0);
+            return base.WaitForMutex() ? 1 : 0;
             
         }
         

@@ -378,7 +378,6 @@ namespace UserModule_IXVIVIA_TWO_WAY
         
         
         finally { ObjectFinallyHandler(); }
-            ;
 	        return __obj__;
         }
         
@@ -389,7 +388,7 @@ namespace UserModule_IXVIVIA_TWO_WAY
         _SplusNVRAM = new SplusNVRAM( this );
         
         // Working copy of the device id, sized to match the ID$ input at 16 characters.
-        ID  = new Crestron.Logos.SplusObjects.CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingAscii, 16, this );
+        ID  = new Crestron.Logos.SplusObjects.CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 16, this );
         
         UP = new Crestron.Logos.SplusObjects.DigitalInput( UP__DigitalInput__, this );
         m_DigitalInputList.Add( UP__DigitalInput__, UP );
@@ -477,7 +476,7 @@ namespace UserModule_IXVIVIA_TWO_WAY
         public SplusNVRAM( SplusObject __caller__ ) : base( __caller__ ) {}
         
         
-    };
+    }
     
     /// <summary>
     /// Wrappers that return ints instead of bools, so S+ code can test the results.

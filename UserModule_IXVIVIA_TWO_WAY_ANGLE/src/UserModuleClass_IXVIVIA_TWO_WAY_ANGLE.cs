@@ -358,7 +358,7 @@ public override void LogosSplusInitialize()
 {
     _SplusNVRAM = new SplusNVRAM( this );
     
-    ID  = new Crestron.Logos.SplusObjects.CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingAscii, 16, this );
+    ID  = new Crestron.Logos.SplusObjects.CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 16, this );
     
     UP = new Crestron.Logos.SplusObjects.DigitalInput( UP__DigitalInput__, this );
     m_DigitalInputList.Add( UP__DigitalInput__, UP );
@@ -450,7 +450,7 @@ private static CCriticalSection g_criticalSection = new CCriticalSection();
     {
         
         
-        public __CEvent__() : base() {}
+        public __CEvent__() {}
         public void Close() { base.Close(); }
         public int Reset() { return base.Reset() ? 1 : 0; }
         public int Set() { return base.Set() ? 1 : 0; }
@@ -461,7 +461,7 @@ private static CCriticalSection g_criticalSection = new CCriticalSection();
     {
         
         
-        public __CMutex__() : base() {}
+        public __CMutex__() {}
         public void Close() { base.Close(); }
         public void ReleaseMutex() { base.ReleaseMutex(); }
         public int WaitForMutex() { return base.WaitForMutex() ? 1 : 0; }

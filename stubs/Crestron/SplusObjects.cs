@@ -30,8 +30,7 @@ namespace Crestron.Logos.SplusObjects
 
 	public enum CrestronStringEncoding
 	{
-		eEncodingASCII = 0,
-		eEncodingAscii = 0
+		eEncodingASCII = 0
 	}
 
 	public class SignalEventArgs : EventArgs
@@ -128,8 +127,6 @@ namespace Crestron.Logos.SplusObjects
 		public override string ToString() { return _value; }
 
 		public static implicit operator string(StringInput input) { return input._value; }
-
-		public static explicit operator CrestronString(StringInput input) { return new CrestronString(input._value); }
 	}
 
 	public class DigitalOutput : SplusSignal
@@ -221,8 +218,6 @@ namespace Crestron.Logos.SplusObjects
 		public override string ToString() { return Value; }
 
 		public static implicit operator string(StringParameter parameter) { return parameter.Value; }
-
-		public static explicit operator CrestronString(StringParameter parameter) { return new CrestronString(parameter.Value); }
 	}
 
 	public class UShortParameter
@@ -240,12 +235,6 @@ namespace Crestron.Logos.SplusObjects
 		string _value = string.Empty;
 
 		public CrestronString(CrestronStringEncoding encoding, int size, SplusObject owner) { _size = size; }
-
-		internal CrestronString(string value)
-		{
-			_size = value.Length;
-			_value = value;
-		}
 
 		public void UpdateValue(string value) { _value = value.Length > _size ? value.Substring(0, _size) : value; }
 
