@@ -1,4 +1,4 @@
-// Jobs S1-S5: the SIMPL+ modules run as the runtime stand-in runs them, with the test playing the hub.
+// The SIMPL+ modules run as the runtime stand-in runs them, with the test playing the hub.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -59,7 +59,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void S1_EnableNeedsATokenListsShadesByTypeAndReleaseDisables()
+		public void EnableNeedsATokenListsShadesByTypeAndReleaseDisables()
 		{
 			var blank = Start<UserModuleClass_IXVIVIA_COMMUNICATIONS>(("TOKEN", ""));
 			Set(blank, "ENABLE", 1);
@@ -102,7 +102,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void S2_OneWayPushesReachTheHubOnlyWhileEnabledAndIdChangesTheTarget()
+		public void OneWayPushesReachTheHubOnlyWhileEnabledAndIdChangesTheTarget()
 		{
 			var shade = Start<UserModuleClass_IXVIVIA_ONE_WAY>(("DEVICEID", "c2000000000000b1"));
 			Push(shade, "UP");
@@ -121,7 +121,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void S3_TwoWayPositionAndFeedback()
+		public void TwoWayPositionAndFeedback()
 		{
 			var shade = Start<UserModuleClass_IXVIVIA_TWO_WAY>(("DEVICEID", "c3000000000000c1"), ("BATTERYLOWLEVEL", 20));
 			Enable(("c3000000000000c1", 1, 1), ("c3000000000000c2", 1, 1));
@@ -149,7 +149,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void S4_TwoWayAngleSendsTheAngleAndShowsItsFeedback()
+		public void TwoWayAngleSendsTheAngleAndShowsItsFeedback()
 		{
 			var shade = Start<UserModuleClass_IXVIVIA_TWO_WAY_ANGLE>(("DEVICEID", "c4000000000000d1"), ("BATTERYLOWLEVEL", 20));
 			Enable(("c4000000000000d1", 1, 2), ("c4000000000000d2", 1, 2));
@@ -165,7 +165,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void S5_TopDownBottomUpPushesPositionsAndRailFeedback()
+		public void TopDownBottomUpPushesPositionsAndRailFeedback()
 		{
 			var shade = Start<UserModuleClass_IXVIVIA_TOP_DOWN_BOTTOM_UP>(("DEVICEID", "c5000000000000e1"), ("BATTERYLOWLEVEL", 20));
 			Enable(("c5000000000000e1", 1, 9), ("c5000000000000e2", 1, 9));

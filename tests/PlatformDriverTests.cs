@@ -1,4 +1,4 @@
-// Jobs P1-P9: the platform driver as the host runs it (DriverGateway, DriverProtocol, DriverTransport,
+// The platform driver as the host runs it (DriverGateway, DriverProtocol, DriverTransport,
 // DriverFactory and the paired devices), with the test playing the hub.
 using System;
 using System.IO;
@@ -66,7 +66,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P1_ConnectAsksForTheListAndEachPolledShadeBecomesADeviceOfItsKind()
+		public void ConnectAsksForTheListAndEachPolledShadeBecomesADeviceOfItsKind()
 		{
 			_gateway.Initialize();
 			_gateway.SetUserAttribute("SecretKey", FakeHub.Key);
@@ -89,7 +89,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P2_ReportsUpdateTheDeviceAndAnUnchangedReportAfterACommandQueriesAgainAfterTheTravelTime()
+		public void ReportsUpdateTheDeviceAndAnUnchangedReportAfterACommandQueriesAgainAfterTheTravelTime()
 		{
 			AExtensionDevice device = Connect(TwoWayMac, Status(1, 1, position: 0));
 			_hub.SendStatus("Heartbeat", TwoWayMac, Status(1, 1, position: 40, battery: 70));
@@ -104,7 +104,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P3_OneWayOpenCloseStopReachTheHubAsOperations()
+		public void OneWayOpenCloseStopReachTheHubAsOperations()
 		{
 			AExtensionDevice device = Connect(OneWayMac, Status(0, 1));
 			foreach (var (command, operation) in new[] { ("open", 1), ("close", 0), ("stop", 2) })
@@ -117,7 +117,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P4_TwoWayCommandsPositionAndOpenedClosedLowBatteryEvents()
+		public void TwoWayCommandsPositionAndOpenedClosedLowBatteryEvents()
 		{
 			var device = (TwoWayDevice)Connect(TwoWayMac, Status(1, 1, position: 0));
 			int opened = 0, closed = 0, low = 0;
@@ -139,7 +139,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P5_TiltShadeSetPositionAndSetAngleOperations()
+		public void TiltShadeSetPositionAndSetAngleOperations()
 		{
 			var device = (Telmero.Shades.Ixvivia.Paired.TwoWayAngle.TwoWayAngleDevice)Connect(TiltMac, Status(1, 2));
 			device.SetPosition(30);
@@ -150,7 +150,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P6_TopDownBottomUpRailCommandsPositionsAndEvents()
+		public void TopDownBottomUpRailCommandsPositionsAndEvents()
 		{
 			var device = (TopDownBottomUpDevice)Connect(TdbuMac, Status(1, 9, positionT: 0, positionB: 50));
 			string events = "";
@@ -199,7 +199,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P7_PollTimeoutSetsHowOftenEveryShadeIsQueried()
+		public void PollTimeoutSetsHowOftenEveryShadeIsQueried()
 		{
 			Connect(TwoWayMac, Status(1, 1), pollTimeout: 1);
 			Assert.NotNull(NextWrite(TwoWayMac));
@@ -208,7 +208,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P8_TilesShowOfflineWhenTheLinkGoesDownAndOnlineWhenItComesBack()
+		public void TilesShowOfflineWhenTheLinkGoesDownAndOnlineWhenItComesBack()
 		{
 			AExtensionDevice device = Connect(OneWayMac, Status(0, 1));
 			_gateway.Disconnect();
@@ -232,7 +232,7 @@ namespace Ixvivia.Tests
 		}
 
 		[Fact]
-		public void P9_EachShadeKindGivesItsUiDefinition()
+		public void EachShadeKindGivesItsUiDefinition()
 		{
 			AExtensionDevice device = Connect(TdbuMac, Status(1, 9));
 			string ui = device.HostGetUiDefinition(Path.Combine(AppContext.BaseDirectory, "UI"));
