@@ -5,7 +5,6 @@ using System.Text;
 
 using Crestron.SimplSharp;
 using Crestron.RAD.Common;
-using Crestron.RAD.Common.Exceptions;
 using Crestron.RAD.Common.Attributes.Programming;
 using Crestron.RAD.Common.BasicDriver;
 using Crestron.RAD.Common.Interfaces;
@@ -457,8 +456,8 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 			{
 				NullValueHandling = NullValueHandling.Ignore
 			};
-			string m = JsonConvert.SerializeObject(driverMessage, Formatting.None, settings);
-			CommandSet cs = new CommandSet(driverMessage.MsgType, m, CommonCommandGroupType.HardwareCommand);
+			string message = JsonConvert.SerializeObject(driverMessage, Formatting.None, settings);
+			CommandSet cs = new CommandSet(driverMessage.MsgType, message, CommonCommandGroupType.HardwareCommand);
 			SendCommand(cs);
 		}
 
@@ -554,12 +553,12 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 				if (EnableLogging)
 					CrestronConsole.PrintLine($"OnSendCommand - id: {commandEventArgs.Id} cmd: {commandEventArgs.Command} params: {commandEventArgs.Params}");
 
-				string m = CreateMessage(commandEventArgs.Id, commandEventArgs.Command, commandEventArgs.Params);
+				string message = CreateMessage(commandEventArgs.Id, commandEventArgs.Command, commandEventArgs.Params);
 
 				if (EnableLogging)
-					CrestronConsole.PrintLine("Message: " + m);
+					CrestronConsole.PrintLine("Message: " + message);
 
-				CommandSet cs = new CommandSet("SendCommand", m, CommonCommandGroupType.HardwareCommand);
+				CommandSet cs = new CommandSet("SendCommand", message, CommonCommandGroupType.HardwareCommand);
 				SendCommand(cs);
 			}
 			catch (Exception e)

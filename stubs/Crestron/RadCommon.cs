@@ -40,12 +40,6 @@ namespace Crestron.RAD.Common.Events
 	}
 }
 
-namespace Crestron.RAD.Common.Exceptions
-{
-	/// <summary>Only here so that the namespace the driver imports exists; nothing calls it.</summary>
-	internal static class ExceptionsNamespace { }
-}
-
 namespace Crestron.RAD.Common.Interfaces
 {
 	/// <summary>A driver the host sets up by calling Initialize.</summary>
