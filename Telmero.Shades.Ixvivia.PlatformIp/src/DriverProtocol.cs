@@ -242,10 +242,10 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 				// The lock is held while both the timers and the paired devices are disposed, so
 				// the paired-device changes that take this lock cannot run at the same moment.
 				this._pairedDevicesLock.Enter();
-				foreach (var device in timerDict.Values)
+				foreach (var timer in timerDict.Values)
 				{
-					device.Stop();
-					device.Dispose();
+					timer.Stop();
+					timer.Dispose();
 				}
 				timerDict.Clear();
 
@@ -256,9 +256,9 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 					_pollTimer = null;
 				}
 
-				foreach (var v in _pairedDevices.Values)
+				foreach (var device in _pairedDevices.Values)
 				{
-					(v as IDisposable)?.Dispose();
+					(device as IDisposable)?.Dispose();
 				}
 				_pairedDevices.Clear();
 			}
@@ -424,10 +424,10 @@ namespace Telmero.Shades.Ixvivia.PlatformIp
 				timer.Stop();
 			}
 
-			foreach (var v in deviceDict.Values)
+			foreach (var detail in deviceDict.Values)
 			{
 				// Every device is flagged as checked before the new round of queries goes out.
-				v.DoneCheck = true;
+				detail.DoneCheck = true;
 			}
 
 			foreach (string mac in deviceDict.Keys)
